@@ -166,7 +166,7 @@ namespace ConsoleApplication1
 
                 for (int g = 0; g < M; g++)
                 {
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(SearchInterleaved), g);
+                    ThreadPool.QueueUserWorkItem(new WaitCallback(M4), g);
                 }
 
                 cde.Wait();
