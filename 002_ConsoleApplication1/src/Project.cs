@@ -100,7 +100,7 @@ namespace ConsoleApplication1
         public int vremya_ostatok; //остаток времени ресурса
         /// <summary>
         /// RR stores the job's position in input order here before sorting; it labels the execution
-        /// order and picks the slot a finished turn is written back to.
+        /// order and finds the sorted slot a finished turn is written back to.
         /// </summary>
         public int i; //номер ресурса
     } 
@@ -403,8 +403,8 @@ namespace ConsoleApplication1
 
 
         /// <summary>
-        /// Sum of all run lengths; RR uses it as the last tick to scan when printing the execution
-        /// order.
+        /// Sum of all run lengths; RR scans that many ticks from the earliest arrival when printing
+        /// the execution order.
         /// </summary>
         private static int all_time(Res_proc[] all)
         {
@@ -453,14 +453,18 @@ namespace ConsoleApplication1
             curtick = rr[i].vremya_nach;
             int sled_resurz = sled_poces(rr, i);
             LinkedList<Res_proc> rrTime = new LinkedList<Res_proc>();
-            // The earliest job and every job tied with it are queued before the first turn.
+            // The earliest job and every job tied with it are queued before the first turn, and i
+            // moves to the last of them.
             rrTime.AddLast(rr[i]);
 
             //заполнение ресурсов, которые имеют первоначальное время
             for (int j1 = i + 1; j1 < NR; j1++)
             {
                 if (rr[j1].vremya_nach == rr[i].vremya_nach)
+                {
                     rrTime.AddLast(rr[j1]);
+                    i = j1;
+                }
             }
 
             String buf = " ";
@@ -492,20 +496,23 @@ namespace ConsoleApplication1
                         i++;
                         if (i >= NR)
                             break;
-                        // Finishing a job admits the next job in sorted order, whatever its
-                        // arrival tick.
+                        // Finishing a job admits the next job in sorted order and the jobs tied
+                        // with it, whatever their arrival tick.
                         rrTime.AddLast(rr[i]);
+                        while (i + 1 < NR && rr[i + 1].vremya_nach == rr[i].vremya_nach)
+                            rrTime.AddLast(rr[++i]);
                     }
                     else
                     {
                         curtick += q;
                         curr.vremya_ostatok -= q;
-                        // When the next arrival lands exactly at the slice end, jobs that arrived
-                        // earlier are queued first, then the job just preempted, then the new
-                        // arrival and any jobs tied with it, and i moves to the last one added.
+                        // When the next arrival lands exactly at the slice end, jobs not yet
+                        // admitted that arrived earlier are queued first, then the job just
+                        // preempted, then the new arrival and any jobs tied with it, and i moves to
+                        // the last one added.
                         if(rr[sled_resurz].vremya_nach == curtick) //добавляем ресурсы в очередь относительно квандования
                         {
-                            for (int j2 = 0; j2 < NR; j2++)
+                            for (int j2 = i + 1; j2 < NR; j2++)
                             {
                                 if (curtick > rr[j2].vremya_nach && j2 != sled_resurz)
                                 {
@@ -568,8 +575,8 @@ namespace ConsoleApplication1
                     }
                 }
                 // curr is a copy taken from the list, so its updated times are stored back into rr
-                // at the slot named by its i field.
-                rr[num1] = curr;
+                // at the sorted slot whose i field matches.
+                rr[Array.FindIndex(rr, 0, NR, r => r.i == num1)] = curr;
             }
 
             //суммируем средние время ожидания ресурсов
@@ -585,9 +592,9 @@ namespace ConsoleApplication1
             StreamWriter file_o = new StreamWriter("output.txt", true);
             Console.Write("Порядок выполнения процессов\n");
             file_o.Write("Порядок выполнения процессов\n");
-            // Tick 0 always passes the test because the arrays start zeroed, and the scan stops at
-            // the total run length from all_time, so vipolneno ends equal to that total.
-            for (i = 0; i <= kol_all_tick; i++)
+            // The clock runs without a gap from the earliest arrival, so the scan covers the total
+            // run length from all_time after it, and vipolneno ends equal to that total.
+            for (i = rr[0].vremya_nach; i <= rr[0].vremya_nach + kol_all_tick; i++)
             {
                 if (xod2[i] == i)
                 {
@@ -595,7 +602,7 @@ namespace ConsoleApplication1
                     Console.WriteLine(st);
                     file_o.WriteLine(st);
                 }
-                vipolneno = i;
+                vipolneno = i - rr[0].vremya_nach;
             }
             Console.Write($"Полное время выполнения процессов: {vipolneno}\n"); //выводим полное время выполнения процесса
             file_o.Write($"Полное время выполнения процессов: {vipolneno}\n");
