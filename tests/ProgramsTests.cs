@@ -59,18 +59,20 @@ public class ProgramsTests
 
     [Theory]
     // Two dedicated threads each take half of the entries.
-    [InlineData(1, 0.3, 0.75)]
+    [InlineData(1, 20, 0.3, 0.75)]
+    // With N not a multiple of M the last thread also takes the entry left over: 2 of 3.
+    [InlineData(1, 3, 0.5, 0.9)]
     // Two pool items each take every other entry.
-    [InlineData(3, 0.3, 0.75)]
+    [InlineData(3, 20, 0.3, 0.75)]
     // M4 ends each item's share at its first full match, here the first entry it visits.
-    [InlineData(4, 0.0, 0.2)]
-    public void ParallelPassIsTimedAgainstSequentialPass(int pa, double low, double high)
+    [InlineData(4, 20, 0.0, 0.2)]
+    public void ParallelPassIsTimedAgainstSequentialPass(int pa, int n, double low, double high)
     {
         var entries = new[] { "89123456789", "Иванов", "89123456780", "Петров" }
-            .Concat(Enumerable.Range(0, 18).SelectMany(i => new[] { "79123456789", $"Фамилия{i}" }));
-        string[] lines = Run("001_ConsoleApplication1", Directory001(pa, 20, 40, "?", entries.ToArray())).File.Split('\n');
+            .Concat(Enumerable.Range(0, n - 2).SelectMany(i => new[] { "79123456789", $"Фамилия{i}" }));
+        string[] lines = Run("001_ConsoleApplication1", Directory001(pa, n, 40, "?", entries.ToArray())).File.Split('\n');
         TimeSpan t1 = TimeSpan.Parse(lines[0]["T1 = ".Length..]), tp = TimeSpan.Parse(lines[1]["TP = ".Length..]);
-        Assert.True(t1 >= TimeSpan.FromMilliseconds(20 * 40), $"T1 = {t1}");
+        Assert.True(t1 >= TimeSpan.FromMilliseconds(n * 40), $"T1 = {t1}");
         Assert.InRange(tp / t1, low, high);
     }
 
@@ -88,10 +90,14 @@ public class ProgramsTests
         Assert.Contains(block, console);
     }
 
-    [Fact]
-    public void LcfsRunsEachJobOnceInArrivalOrder() =>
-        Schedule("1 2 3 4 2 0 3 2 4", "Ресурс2->0 Ресурс3->3 Ресурс1->7", 9,
-            "Ресурс2 0 3, Ресурс3 1 5, Ресурс1 3 5", "1.3333333333333333");
+    [Theory]
+    [InlineData("1 2 3 4 2 0 3 2 4", "Ресурс2->0 Ресурс3->3 Ресурс1->7", 9,
+        "Ресурс2 0 3, Ресурс3 1 5, Ресурс1 3 5", "1.3333333333333333")]
+    // A job that arrives after the previous one has finished starts at its arrival.
+    [InlineData("1 2 3 0 2 3 2 4 1", "Ресурс1->0 Ресурс2->3 Ресурс3->5", 5,
+        "Ресурс1 0 2, Ресурс2 0 2, Ресурс3 1 2", "0.3333333333333333")]
+    public void LcfsRunsEachJobOnceInArrivalOrder(string input, string order, int total, string jobs, string average) =>
+        Schedule(input, order, total, jobs, average);
 
     [Theory]
     // All jobs arrive at 0: each preempted job goes to the back of the queue.
@@ -112,6 +118,10 @@ public class ProgramsTests
     // Input out of arrival order: each turn is written back to its own job.
     [InlineData("2 2 3 4 2 0 3 2 4", "Ресурс2->0 Ресурс2->2 Ресурс3->3 Ресурс1->5 Ресурс3->7", 9,
         "Ресурс2 0 3, Ресурс3 3 7, Ресурс1 1 3", "1.3333333333333333")]
+    // A preempted job is queued again when the next job arrives later, a finishing job admits a
+    // job that has not arrived only when none waits, and the clock then moves to its arrival.
+    [InlineData("2 2 3 0 5 0 1 10 1", "Ресурс1->0 Ресурс2->2 Ресурс1->3 Ресурс1->5 Ресурс3->10", 7,
+        "Ресурс1 1 6, Ресурс2 2 3, Ресурс3 0 1", "1")]
     // The clock starts at the earliest arrival, and the order is printed from there.
     [InlineData("2 2 2 3 2 3 2", "Ресурс1->3 Ресурс2->5", 4, "Ресурс1 0 2, Ресурс2 2 4", "1")]
     public void RoundRobinSlicesByQuantum(string input, string order, int total, string jobs, string average) =>

@@ -240,16 +240,17 @@ namespace ConsoleApplication1
         {
             sema.WaitOne();
             int i = (int)P;
-            // Each thread takes N / M consecutive entries starting at i * kol. With N = 9 and M =
-            // 3, thread 0 checks 0 to 2, thread 1 checks 3 to 5, and thread 2 checks 6 to 8.
+            // Each thread takes N / M consecutive entries starting at i * kol, and the last thread
+            // also takes the N % M left over. With N = 10 and M = 3, thread 0 checks 0 to 2,
+            // thread 1 checks 3 to 5, and thread 2 checks 6 to 9.
             int kol = N / M;
             int start = i * kol;
             int finish = start + kol;
-            if (i == M)
+            if (i == M - 1)
             {
                 if (i < N)
                 {
-                    start = i;
+                    start = i * kol;
                     finish = N;
                 }
             }

@@ -90,7 +90,7 @@ namespace ConsoleApplication1
         public int vremya_ozhid; //время ожидание
         /// <summary>
         /// Only LCFS sets this: the tick the job starts, taken as the previous job's start plus
-        /// that job's run length.
+        /// that job's run length, or the job's own arrival if that is later.
         /// </summary>
         public int vremya_rabot; //время работы
         /// <summary>
@@ -192,9 +192,9 @@ namespace ConsoleApplication1
 
         /// <summary>
         /// Builds a fresh working array so the schedulers can sort and change records without
-        /// touching Program.RESURSE; the local array has 100 slots, so more than 100 jobs would
-        /// overflow it. Only PA values 1 and 2 run a scheduler; any other value leaves output.txt
-        /// holding only the lines Main adds.
+        /// touching Program.RESURSE; the local array has NR slots, and at least 100. Only PA values
+        /// 1 and 2 run a scheduler; any other value leaves output.txt holding only the lines Main
+        /// adds.
         /// </summary>
         private static void START()
         {
@@ -202,7 +202,7 @@ namespace ConsoleApplication1
             Thread[] Potoki = new Thread[NP];
 
             //массив структур
-            Res_proc[] RESURSE = new Res_proc[100];
+            Res_proc[] RESURSE = new Res_proc[Math.Max(NR, 100)];
 
             // Inside this method the plain name RESURSE means the local array, so the static input
             // array is reached as Program.RESURSE.
@@ -257,7 +257,8 @@ namespace ConsoleApplication1
         /// <summary>
         /// Runs the jobs once each, in ascending arrival order, and derives start, wait and
         /// turnaround from that order. Example: arrivals 0 and 2 with runs 3 and 4 give the second
-        /// job a start of 0+3=3, a wait of 3-2=1 and a turnaround of 4+1=5.
+        /// job a start of 0+3=3, a wait of 3-2=1 and a turnaround of 4+1=5; with arrival 5 instead
+        /// it starts at 5 and waits 0.
         /// </summary>
         private static void LCFS(Res_proc[] org)
         {
@@ -268,11 +269,11 @@ namespace ConsoleApplication1
 
             for (int i = 1; i < NR; i++)
             {
-                //ресурс i будет работать после ресурса i-1
-                org[i].vremya_rabot = org[i - 1].vremya_rabot + org[i - 1].vremya_busta; 
+                //ресурс i будет работать после ресурса i-1, но не раньше своего прихода
+                org[i].vremya_rabot = Math.Max(org[i - 1].vremya_rabot + org[i - 1].vremya_busta, org[i].vremya_nach); 
                 org[i].vremya_ozhid = org[i].vremya_rabot - org[i].vremya_nach; //время ожидания ресурса i 
-                // A job whose computed start comes before its arrival would get a negative wait,
-                // so the wait is clamped at zero.
+                // The start is never before the arrival, so the wait is already at least zero
+                // here.
                 if (org[i].vremya_ozhid < 0)
                     org[i].vremya_ozhid = 0;
             }
@@ -309,9 +310,9 @@ namespace ConsoleApplication1
         }
 
         /// <summary>
-        /// Prints each job's start tick as if the jobs ran back to back from tick 0 in array order,
-        /// ignoring arrivals: the counter vipolneno is printed, then advanced by the job's run
-        /// length. Example: runs 1, 3, 2 print starts 0, 1 and 4, and the total printed is 6.
+        /// Prints each job's start tick, vremya_rabot as LCFS set it, in array order, while the
+        /// counter vipolneno is advanced by each job's run length. Example: arrivals 0, 1, 9 with
+        /// runs 1, 3, 2 print starts 0, 1 and 9, and the total printed is 6.
         /// </summary>
         private static void porjadok(Res_proc[] dp)
         {
@@ -331,7 +332,7 @@ namespace ConsoleApplication1
                 string st;
                 if (dp[i].vremya_busta == 1) //время работы на одном ресурсе
                 {
-                    st = $"{dp[i].name}->{vipolneno}";
+                    st = $"{dp[i].name}->{dp[i].vremya_rabot}";
                     Console.WriteLine(st);
                     file_o.WriteLine(st);
                     vipolneno++;
@@ -339,7 +340,7 @@ namespace ConsoleApplication1
                 else
                 {
                     kol_tick = dp[i].vremya_busta; // количество тиков в ресурсе равно его работе
-                    st = $"{dp[i].name}->{vipolneno}";
+                    st = $"{dp[i].name}->{dp[i].vremya_rabot}";
                     Console.WriteLine(st);
                     file_o.WriteLine(st);
                     vipolneno++; 
@@ -403,8 +404,7 @@ namespace ConsoleApplication1
 
 
         /// <summary>
-        /// Sum of all run lengths; RR scans that many ticks from the earliest arrival when printing
-        /// the execution order.
+        /// Sum of all run lengths; RR prints it as the total run time.
         /// </summary>
         private static int all_time(Res_proc[] all)
         {
@@ -474,6 +474,8 @@ namespace ConsoleApplication1
             while (rrTime.Count() != 0)
             {
                 Res_proc curr = rrTime.First();
+                // A job admitted before its arrival tick does not start before it.
+                curtick = Math.Max(curtick, curr.vremya_nach);
                 num1 = curr.i;
                 buf += (num1 + 1).ToString() + "->";
                 // xod2 marks the tick as a turn start and xod1 keeps the one-based job number for
@@ -493,14 +495,17 @@ namespace ConsoleApplication1
                         // ticks the job spent queued.
                         curr.vremya_ozhid = curtick - curr.vremya_busta - curr.vremya_nach;
                         curr.vremya_povtor = curr.vremya_busta + curr.vremya_ozhid;
-                        i++;
-                        if (i >= NR)
-                            break;
                         // Finishing a job admits the next job in sorted order and the jobs tied
-                        // with it, whatever their arrival tick.
-                        rrTime.AddLast(rr[i]);
-                        while (i + 1 < NR && rr[i + 1].vremya_nach == rr[i].vremya_nach)
-                            rrTime.AddLast(rr[++i]);
+                        // with it once they have arrived, or at once when no other job waits.
+                        if (rr[i + 1].vremya_nach <= curtick || rrTime.Count() == 0)
+                        {
+                            i++;
+                            if (i >= NR)
+                                break;
+                            rrTime.AddLast(rr[i]);
+                            while (i + 1 < NR && rr[i + 1].vremya_nach == rr[i].vremya_nach)
+                                rrTime.AddLast(rr[++i]);
+                        }
                     }
                     else
                     {
@@ -535,7 +540,8 @@ namespace ConsoleApplication1
                         else
                         {
                             // When later jobs have already arrived by the slice end, all of them
-                            // from sled_resurz onward go ahead of the preempted job.
+                            // from sled_resurz onward go ahead of the preempted job, which goes to
+                            // the back of the queue in either case.
                             if (rr[sled_resurz].vremya_nach < curtick)
                             {
                                 rrTime.AddLast(rr[sled_resurz]);
@@ -548,8 +554,8 @@ namespace ConsoleApplication1
                                         i = j4;
                                     }
                                 }
-                                rrTime.AddLast(curr);
                             }
+                            rrTime.AddLast(curr);
                         }
                     }
                 }
@@ -592,9 +598,9 @@ namespace ConsoleApplication1
             StreamWriter file_o = new StreamWriter("output.txt", true);
             Console.Write("Порядок выполнения процессов\n");
             file_o.Write("Порядок выполнения процессов\n");
-            // The clock runs without a gap from the earliest arrival, so the scan covers the total
-            // run length from all_time after it, and vipolneno ends equal to that total.
-            for (i = rr[0].vremya_nach; i <= rr[0].vremya_nach + kol_all_tick; i++)
+            // The scan runs from the earliest arrival to the end of the last turn, idle ticks
+            // included; the total printed is the run length sum from all_time.
+            for (i = rr[0].vremya_nach; i <= curtick; i++)
             {
                 if (xod2[i] == i)
                 {
@@ -604,8 +610,8 @@ namespace ConsoleApplication1
                 }
                 vipolneno = i - rr[0].vremya_nach;
             }
-            Console.Write($"Полное время выполнения процессов: {vipolneno}\n"); //выводим полное время выполнения процесса
-            file_o.Write($"Полное время выполнения процессов: {vipolneno}\n");
+            Console.Write($"Полное время выполнения процессов: {kol_all_tick}\n"); //выводим полное время выполнения процесса
+            file_o.Write($"Полное время выполнения процессов: {kol_all_tick}\n");
             file_o.Close();
 
 
