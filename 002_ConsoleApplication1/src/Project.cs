@@ -608,7 +608,6 @@ namespace ConsoleApplication1
                     Console.WriteLine(st);
                     file_o.WriteLine(st);
                 }
-                vipolneno = i - rr[0].vremya_nach;
             }
             Console.Write($"Полное время выполнения процессов: {kol_all_tick}\n"); //выводим полное время выполнения процесса
             file_o.Write($"Полное время выполнения процессов: {kol_all_tick}\n");
