@@ -64,7 +64,7 @@ public class ProgramsTests
     [InlineData(1, 3, 0.5, 0.9)]
     // Two pool items each take every other entry.
     [InlineData(3, 20, 0.3, 0.75)]
-    // M4 ends each item's share at its first full match, here the first entry it visits.
+    // PA 4 ends each item's share at its first full match, here the first entry it visits.
     [InlineData(4, 20, 0.0, 0.2)]
     public void ParallelPassIsTimedAgainstSequentialPass(int pa, int n, double low, double high)
     {

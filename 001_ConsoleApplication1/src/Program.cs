@@ -61,14 +61,13 @@ namespace ConsoleApplication1
         public static int PT = 0;
         static StreamReader file_i = new StreamReader("input.txt");
         /// <summary>
-        /// In the parallel searches each '?' matches any character. M0 and WR instead treat as a
-        /// wildcard whatever character starts maska. Every phone is indexed against key up to the
-        /// phone's own length, so key must be at least that long.
+        /// In the parallel searches each '?' matches any character. SearchSequential and WR instead
+        /// treat as a wildcard whatever character starts maska. Every phone is indexed against key
+        /// up to the phone's own length, so key must be at least that long.
         /// </summary>
         public static string key = "891????????";
         public static TEL[] tel;
         public static string maska;
-        static int kol;
         static Semaphore sema;
         static CountdownEvent cde;
         static CancellationTokenSource cts = new CancellationTokenSource();
@@ -102,13 +101,13 @@ namespace ConsoleApplication1
 
 
             
-            // The sequential baseline T1 covers only M0, after loading has finished.
-            Stopwatch time = Stopwatch.StartNew();
-            M0();
-            time.Stop();
+            // The sequential baseline T1 covers only SearchSequential, after loading has finished.
+            Stopwatch timeT1 = Stopwatch.StartNew();
+            SearchSequential();
+            timeT1.Stop();
 
 
-            Stopwatch time1 = Stopwatch.StartNew();
+            Stopwatch timeTP = Stopwatch.StartNew();
             
 
            
@@ -122,11 +121,11 @@ namespace ConsoleApplication1
                     array[i] = new Thread(SearchBlock);
                     array[i].Start(i);
                 }
-                // Joining every thread before stopping time1 makes TP span the slowest block. For
-                // a PA other than 1 to 4, time1 is never stopped, and TP reports the time up to
+                // Joining every thread before stopping timeTP makes TP span the slowest block. For
+                // a PA other than 1 to 4, timeTP is never stopped, and TP reports the time up to
                 // the moment it is printed.
                 for (int i = 0; i < M; i++) array[i].Join();
-                time1.Stop();
+                timeTP.Stop();
             }
 
             if (PA == 2)
@@ -139,7 +138,7 @@ namespace ConsoleApplication1
                     array[i].Start(i);
                 }
                 for (int i = 0; i < M; i++) array[i].Join();
-                time1.Stop();
+                timeTP.Stop();
             }
 
       
@@ -157,7 +156,7 @@ namespace ConsoleApplication1
                 }
 
                 cde.Wait();
-                time1.Stop();
+                timeTP.Stop();
             }
             if (PA == 4)
             {
@@ -166,30 +165,30 @@ namespace ConsoleApplication1
 
                 for (int g = 0; g < M; g++)
                 {
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(M4), g);
+                    ThreadPool.QueueUserWorkItem(new WaitCallback(SearchInterleavedToFirstMatch), g);
                 }
 
                 cde.Wait();
-                time1.Stop();
+                timeTP.Stop();
             }
 
             
             // Opening without append truncates output.txt, so each run starts the file afresh. The
             // later writers, including WR, reopen it with append set to true.
             StreamWriter strim = new StreamWriter("output.txt");
-            strim.WriteLine($"T1 = {time.Elapsed}");
-            Console.WriteLine($"T1 = {time.Elapsed}");
+            strim.WriteLine($"T1 = {timeT1.Elapsed}");
+            Console.WriteLine($"T1 = {timeT1.Elapsed}");
             strim.Close();
             strim = new StreamWriter("output.txt",true);
-            strim.WriteLine($"TP = {time1.Elapsed}");
-            Console.WriteLine($"TP = {time1.Elapsed}");
+            strim.WriteLine($"TP = {timeTP.Elapsed}");
+            Console.WriteLine($"TP = {timeTP.Elapsed}");
             strim.WriteLine($"PA = {PA}");
             Console.WriteLine($"PA = {PA}");
             strim.Close();
             WR();
         }
 
-        static void M4(object P)
+        static void SearchInterleavedToFirstMatch(object P)
         {
             // Worker P checks entries P, P+M, P+2M and so on. With M = 3, worker 1 takes 1, 4, 7,
             // and the loop stops early if cts is cancelled.
@@ -250,7 +249,6 @@ namespace ConsoleApplication1
             {
                 if (i < N)
                 {
-                    start = i * kol;
                     finish = N;
                 }
             }
@@ -341,8 +339,9 @@ namespace ConsoleApplication1
 
         internal static void SearchInterleaved(object P)
         {
-            // The same stride split as M4: worker P visits P, P+M, P+2M and so on, so M workers
-            // cover each index below N exactly once without sharing any entry.
+            // The same stride split as SearchInterleavedToFirstMatch: worker P visits P, P+M, P+2M
+            // and so on, so M workers cover each index below N exactly once without sharing any
+            // entry.
             for (int i = (int)P; i < N; i += M)
             {
                 if (cts.Token.IsCancellationRequested)
@@ -385,7 +384,7 @@ namespace ConsoleApplication1
         /// Checks every entry in order on the calling thread, sleeping PT after each one, to give
         /// the baseline time.
         /// </summary>
-        public static void M0()
+        public static void SearchSequential()
         {
             for (int i = 0; i < N; i++)
             {
