@@ -102,7 +102,7 @@ namespace ConsoleApplication1
         /// RR stores the job's position in input order here before sorting; it labels the execution
         /// order and finds the sorted slot a finished turn is written back to.
         /// </summary>
-        public int i; //номер ресурса
+        public int nomer; //номер ресурса
     } 
 
     internal class Program
@@ -320,7 +320,6 @@ namespace ConsoleApplication1
             Random rnd = new Random();
             int vipolneno = 0; //количество выполнения процессов
             int i;
-            int osnovno = 0; //основное время выполнения процесса
 
             int kol_tick = 0; //количество тиков
             int kol_vse_tick = 0; //общее количество тиков
@@ -423,9 +422,7 @@ namespace ConsoleApplication1
         /// </summary>
         private static void RR(Res_proc[] rr)
         {
-            int q = QT;
             int kol_all_tick = 0; //количество всех тиков
-            int vipolneno = 0; //количество выполнения процессов
             Random rnd = new Random();
             int[] xod1 = new int[10000]; //массив 1
             int[] xod2 = new int[10000]; //массив 2
@@ -437,7 +434,7 @@ namespace ConsoleApplication1
             //заполняем массив ресурсов
             for (i = 0; i < NR; i++)
             {
-                rr[i].i = i;
+                rr[i].nomer = i;
                 rr[i].vremya_ostatok = rr[i].vremya_busta;
             }
 
@@ -446,7 +443,7 @@ namespace ConsoleApplication1
 
             i = 0;
             int curtick;
-            int num1 = -1;
+            int tek_nomer = -1;
             rr[i].vremya_ozhid = 0;
             // The clock starts at the earliest arrival, not at zero, so idle time before it is not
             // counted.
@@ -476,11 +473,11 @@ namespace ConsoleApplication1
                 Res_proc curr = rrTime.First();
                 // A job admitted before its arrival tick does not start before it.
                 curtick = Math.Max(curtick, curr.vremya_nach);
-                num1 = curr.i;
-                buf += (num1 + 1).ToString() + "->";
+                tek_nomer = curr.nomer;
+                buf += (tek_nomer + 1).ToString() + "->";
                 // xod2 marks the tick as a turn start and xod1 keeps the one-based job number for
                 // it; the printing loop later keeps only ticks where xod2 equals the index.
-                xod1[curtick] = num1 + 1;
+                xod1[curtick] = tek_nomer + 1;
                 xod2[curtick] = curtick;
                 rrTime.RemoveFirst();
                 // Recomputed each turn from i, so it always looks past the last job admitted.
@@ -488,7 +485,7 @@ namespace ConsoleApplication1
                 if (sled_resurz != -1)
                 {
                     //если оставшееся время меньше либо равно квадованию, то делаем ресурс 
-                    if (curr.vremya_ostatok <= q)
+                    if (curr.vremya_ostatok <= QT)
                     {
                         curtick += curr.vremya_ostatok;
                         // The wait is the completion tick minus run length minus arrival, the
@@ -509,8 +506,8 @@ namespace ConsoleApplication1
                     }
                     else
                     {
-                        curtick += q;
-                        curr.vremya_ostatok -= q;
+                        curtick += QT;
+                        curr.vremya_ostatok -= QT;
                         // When the next arrival lands exactly at the slice end, jobs not yet
                         // admitted that arrived earlier are queued first, then the job just
                         // preempted, then the new arrival and any jobs tied with it, and i moves to
@@ -564,7 +561,7 @@ namespace ConsoleApplication1
                 {
                     // With nothing left to arrive, the job either finishes within this slice or
                     // goes to the back of the queue.
-                    if (curr.vremya_ostatok <= q)
+                    if (curr.vremya_ostatok <= QT)
                     {
                         curtick += curr.vremya_ostatok;
                         // Example: arrival 0, run 3, QT 2: the first slice ends at 2 with 1 tick
@@ -575,14 +572,14 @@ namespace ConsoleApplication1
                     }
                     else
                     {
-                        curtick += q;
-                        curr.vremya_ostatok -= q;
+                        curtick += QT;
+                        curr.vremya_ostatok -= QT;
                         rrTime.AddLast(curr);
                     }
                 }
                 // curr is a copy taken from the list, so its updated times are stored back into rr
-                // at the sorted slot whose i field matches.
-                rr[Array.FindIndex(rr, 0, NR, r => r.i == num1)] = curr;
+                // at the sorted slot whose nomer field matches.
+                rr[Array.FindIndex(rr, 0, NR, r => r.nomer == tek_nomer)] = curr;
             }
 
             //суммируем средние время ожидания ресурсов
@@ -592,7 +589,6 @@ namespace ConsoleApplication1
                 sr_pav += rr[i].vremya_povtor;
             }
 
-            vipolneno = 0; // количество выполнения процессов
             kol_all_tick = all_time(rr); //писываем общее количество тактов из метода all_time
             
             StreamWriter file_o = new StreamWriter("output.txt", true);
