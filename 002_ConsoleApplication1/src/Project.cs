@@ -272,10 +272,6 @@ namespace ConsoleApplication1
                 //ресурс i будет работать после ресурса i-1, но не раньше своего прихода
                 org[i].vremya_rabot = Math.Max(org[i - 1].vremya_rabot + org[i - 1].vremya_busta, org[i].vremya_nach); 
                 org[i].vremya_ozhid = org[i].vremya_rabot - org[i].vremya_nach; //время ожидания ресурса i 
-                // The start is never before the arrival, so the wait is already at least zero
-                // here.
-                if (org[i].vremya_ozhid < 0)
-                    org[i].vremya_ozhid = 0;
             }
 
             //присваиваем ресурсу его время повтора
